@@ -83,14 +83,21 @@ namespace jp.seldarix.telledex.PDFSlicer
                 for (int pageIndex = 1; pageIndex <= pageNum; pageIndex++)
                 {
                     //処理しているPDFを1ページだけ切り出す
-                    control.ExtractPage(PDFFile, savePath + "\\" + Path.GetFileNameWithoutExtension(PDFFile) + "_" + pageIndex + ".pdf", pageIndex);
+                    control.ExtractPage(PDFFile, Path.Combine(savePath, Path.GetFileNameWithoutExtension(PDFFile) + "_" + pageIndex + ".pdf"), pageIndex);
                 }
 
                 //設定で、終了後にディレクトリを開くようになっていたら
                 if(setting.flag_openDirectory)
                 {
-                    //ディレクトリを開く
-                    Process.Start(savePath);
+                    //ディレクトリを開く（LinuxのMonoはフォルダをxdg-openに渡さないため、xdg-openで開く）
+                    if (Environment.OSVersion.Platform == PlatformID.Unix)
+                    {
+                        Process.Start("xdg-open", "\"" + savePath + "\"");
+                    }
+                    else
+                    {
+                        Process.Start(savePath);
+                    }
                 }
 
                 //設定で、終了後にメッセージを出す指定になっていたら

@@ -1,0 +1,94 @@
+using iTextSharp.text;
+using iTextSharp.text.pdf;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace jp.seldarix.telledex.PDFSlicer
+{
+    /// <summary>
+    /// PDFSlicer.exe のテスト。
+    /// 設定XMLは全テストで共有されるため、設定に触れるテストはこのクラスにまとめる（xunitはクラスを並列実行する）。
+    /// </summary>
+    public class PDFSlicerTests
+    {
+        /// <summary>
+        /// 切り出し元PDFの各ページのサイズ
+        /// </summary>
+        private static readonly Rectangle[] pageSizes = { PageSize.A4, PageSize.A5, new Rectangle(300, 400) };
+
+        /// <summary>
+        /// 新しい一時フォルダを作る
+        /// </summary>
+        private static string newDirectory()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(path);
+            return path;
+        }
+
+        /// <summary>
+        /// 保存フォルダを設定して保存する（フォルダを開く・メッセージを出すはどちらもしない）
+        /// </summary>
+        private static void saveSettings(string saveDirectory)
+        {
+            PDFSlicerSettings setting = new PDFSlicerSettings();
+            setting.path_saveDirectory = saveDirectory;
+            setting.flag_openDirectory = false;
+            setting.flag_showSuccMsg = false;
+            setting.save();
+        }
+
+        /// <summary>
+        /// PDFSlicer.exe の起動元（Program.Main）を引数付きで呼ぶ
+        /// </summary>
+        private static void runSlicer(params string[] args)
+        {
+            typeof(PDFSlicerSettings).Assembly.EntryPoint.Invoke(null, new object[] { args });
+        }
+
+        [Fact]
+        public void SlicesEachPageIntoTheSaveDirectory()
+        {
+            string saveDirectory = newDirectory();
+            saveSettings(saveDirectory);
+            string source = Path.Combine(newDirectory(), "report.pdf");
+            Document document = new Document(pageSizes[0]);
+            PdfWriter.GetInstance(document, new FileStream(source, FileMode.Create));
+            document.Open();
+            for (int i = 0; i < pageSizes.Length; i++)
+            {
+                document.SetPageSize(pageSizes[i]);
+                document.NewPage();
+                document.Add(new Paragraph("page " + (i + 1)));
+            }
+            document.Close();
+
+            runSlicer(source);
+
+            Assert.Equal(new[] { "report_1.pdf", "report_2.pdf", "report_3.pdf" }, Directory.GetFiles(saveDirectory).Select(Path.GetFileName).OrderBy(name => name));
+            for (int i = 0; i < pageSizes.Length; i++)
+            {
+                PdfReader reader = new PdfReader(Path.Combine(saveDirectory, "report_" + (i + 1) + ".pdf"));
+                Assert.Equal(1, reader.NumberOfPages);
+                Assert.Equal(pageSizes[i].Width, reader.GetPageSize(1).Width);
+                Assert.Equal(pageSizes[i].Height, reader.GetPageSize(1).Height);
+                reader.Close();
+            }
+        }
+
+        [Fact]
+        public void IgnoresAFileThatIsNotAnExistingPdf()
+        {
+            string saveDirectory = newDirectory();
+            saveSettings(saveDirectory);
+            string text = Path.Combine(newDirectory(), "report.txt");
+            File.WriteAllText(text, "not a pdf");
+
+            runSlicer(text);
+            runSlicer(Path.Combine(saveDirectory, "missing.pdf"));
+
+            Assert.Empty(Directory.GetFiles(saveDirectory));
+        }
+    }
+}
