@@ -33,7 +33,7 @@ namespace jp.seldarix.telledex.PDFSlicer
             else
             {
                 // アプリケーションの起動
-                System.Diagnostics.Process.Start(Directory.GetCurrentDirectory() + "\\PDFSlicerSetting.exe");
+                System.Diagnostics.Process.Start(Path.Combine(Directory.GetCurrentDirectory(), "PDFSlicerSetting.exe"));
             }
 
         }

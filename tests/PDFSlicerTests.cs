@@ -2,12 +2,13 @@ using iTextSharp.text;
 using iTextSharp.text.pdf;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Xunit;
 
 namespace jp.seldarix.telledex.PDFSlicer
 {
     /// <summary>
-    /// PDFSlicer.exe のテスト。
+    /// PDFSlicer.exe と PDFSlicerSetting.exe のテスト。
     /// 設定XMLは全テストで共有されるため、設定に触れるテストはこのクラスにまとめる（xunitはクラスを並列実行する）。
     /// </summary>
     public class PDFSlicerTests
@@ -89,6 +90,36 @@ namespace jp.seldarix.telledex.PDFSlicer
             runSlicer(Path.Combine(saveDirectory, "missing.pdf"));
 
             Assert.Empty(Directory.GetFiles(saveDirectory));
+        }
+
+        [Fact]
+        public void SettingFormShowsAndSavesTheSettings()
+        {
+            string saveDirectory = newDirectory();
+            saveSettings(saveDirectory);
+            string newSaveDirectory = newDirectory();
+
+            using (PDFSlicerSettingForm form = new PDFSlicerSettingForm())
+            {
+                form.Show();
+                TextBox textBox_saveDirectory = (TextBox)form.Controls["textBox_saveDirectory"];
+                CheckBox checkBox_openDirectory = (CheckBox)form.Controls["checkBox_openDirectory"];
+                CheckBox checkBox_showSuccMsg = (CheckBox)form.Controls["checkBox_showSuccMsg"];
+                Assert.Equal(saveDirectory, textBox_saveDirectory.Text);
+                Assert.False(checkBox_openDirectory.Checked);
+                Assert.False(checkBox_showSuccMsg.Checked);
+
+                textBox_saveDirectory.Text = newSaveDirectory;
+                checkBox_openDirectory.Checked = true;
+                checkBox_showSuccMsg.Checked = true;
+                ((Button)form.Controls["button_save"]).PerformClick();
+            }
+
+            PDFSlicerSettings setting = new PDFSlicerSettings();
+            setting.load();
+            Assert.Equal(newSaveDirectory, setting.path_saveDirectory);
+            Assert.True(setting.flag_openDirectory);
+            Assert.True(setting.flag_showSuccMsg);
         }
     }
 }
