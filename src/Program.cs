@@ -72,7 +72,8 @@ namespace jp.seldarix.telledex.PDFSlicer
 
                 if(result == DialogResult.Yes)
                 {
-                    Process.Start("PDFSlicerSetting.exe");
+                    //設定ソフトはこのソフトと同じフォルダから起動する
+                    Process.Start(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PDFSlicerSetting.exe"));
                 }
                 return;
             }

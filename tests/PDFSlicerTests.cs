@@ -1,5 +1,6 @@
 using iTextSharp.text;
 using iTextSharp.text.pdf;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -41,18 +42,10 @@ namespace jp.seldarix.telledex.PDFSlicer
         }
 
         /// <summary>
-        /// PDFSlicer.exe の起動元（Program.Main）を引数付きで呼ぶ
+        /// pageSizes の各サイズのページを持つ report.pdf を新しい一時フォルダに作り、そのパスを返す
         /// </summary>
-        private static void runSlicer(params string[] args)
+        private static string writePdf()
         {
-            typeof(PDFSlicerSettings).Assembly.EntryPoint.Invoke(null, new object[] { args });
-        }
-
-        [Fact]
-        public void SlicesEachPageIntoTheSaveDirectory()
-        {
-            string saveDirectory = newDirectory();
-            saveSettings(saveDirectory);
             string source = Path.Combine(newDirectory(), "report.pdf");
             Document document = new Document(pageSizes[0]);
             PdfWriter.GetInstance(document, new FileStream(source, FileMode.Create));
@@ -64,8 +57,45 @@ namespace jp.seldarix.telledex.PDFSlicer
                 document.Add(new Paragraph("page " + (i + 1)));
             }
             document.Close();
+            return source;
+        }
 
-            runSlicer(source);
+        /// <summary>
+        /// PDFSlicer.exe の起動元（Program.Main）を引数付きで呼ぶ
+        /// </summary>
+        private static void runSlicer(params string[] args)
+        {
+            typeof(PDFSlicerSettings).Assembly.EntryPoint.Invoke(null, new object[] { args });
+        }
+
+        /// <summary>
+        /// PDFSlicer.exe の起動元を呼び、出たメッセージボックスに answer で答える。メッセージボックスのタイトルを返す
+        /// </summary>
+        private static string runSlicerAnswering(DialogResult answer, params string[] args)
+        {
+            string caption = null;
+            using (Timer timer = new Timer { Interval = 100 })
+            {
+                timer.Tick += (sender, e) =>
+                {
+                    foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+                    {
+                        caption = form.Text;
+                        form.DialogResult = answer;
+                    }
+                };
+                timer.Start();
+                runSlicer(args);
+            }
+            return caption;
+        }
+
+        [Fact]
+        public void SlicesEachPageIntoTheSaveDirectory()
+        {
+            string saveDirectory = newDirectory();
+            saveSettings(saveDirectory);
+            runSlicer(writePdf());
 
             Assert.Equal(new[] { "report_1.pdf", "report_2.pdf", "report_3.pdf" }, Directory.GetFiles(saveDirectory).Select(Path.GetFileName).OrderBy(name => name));
             for (int i = 0; i < pageSizes.Length; i++)
@@ -90,6 +120,43 @@ namespace jp.seldarix.telledex.PDFSlicer
             runSlicer(Path.Combine(saveDirectory, "missing.pdf"));
 
             Assert.Empty(Directory.GetFiles(saveDirectory));
+        }
+
+        [Fact]
+        public void OpensTheSettingProgramBesideItWhenTheSaveDirectoryIsMissing()
+        {
+            saveSettings(Path.Combine(newDirectory(), "missing"));
+            string source = writePdf();
+            int[] processesBefore = Process.GetProcesses().Select(process => process.Id).ToArray();
+            string currentDirectory = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(Path.GetDirectoryName(source));
+            try
+            {
+                Assert.Equal("エラー", runSlicerAnswering(DialogResult.Yes, "report.pdf"));
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(currentDirectory);
+            }
+
+            // 起動された設定ソフト（Monoでは mono-sgen .../PDFSlicerSetting.exe）を探して閉じる
+            Process setting = Process.GetProcesses().Where(process => !processesBefore.Contains(process.Id)).Single(process => commandLine(process).Contains("PDFSlicerSetting.exe"));
+            setting.Kill();
+        }
+
+        /// <summary>
+        /// プロセスのコマンドライン（Linuxの /proc から読む。読めなければ空）
+        /// </summary>
+        private static string commandLine(Process process)
+        {
+            try
+            {
+                return File.ReadAllText("/proc/" + process.Id + "/cmdline");
+            }
+            catch (IOException)
+            {
+                return "";
+            }
         }
 
         [Fact]
