@@ -53,9 +53,6 @@ namespace jp.seldarix.telledex.PDFSlicer
             //iTextSharpコントローラーの準備
             iTextSharpControllercs control = new iTextSharpControllercs();
 
-            //総ページ数取得
-            int pageNum = control.getNumberOfPages(PDFFile);
-
             //保存ディレクトリ取得
             string savePath = setting.path_saveDirectory;
             
@@ -80,6 +77,9 @@ namespace jp.seldarix.telledex.PDFSlicer
 
             try
             {
+                //総ページ数取得
+                int pageNum = control.getNumberOfPages(PDFFile);
+
                 //PDFを1ページごとに処理
                 for (int pageIndex = 1; pageIndex <= pageNum; pageIndex++)
                 {

@@ -109,15 +109,18 @@ namespace jp.seldarix.telledex.PDFSlicer
         }
 
         [Fact]
-        public void IgnoresAFileThatIsNotAnExistingPdf()
+        public void WritesNothingForAFileThatIsNotAnExistingPdf()
         {
             string saveDirectory = newDirectory();
             saveSettings(saveDirectory);
             string text = Path.Combine(newDirectory(), "report.txt");
             File.WriteAllText(text, "not a pdf");
+            string broken = Path.Combine(newDirectory(), "broken.pdf");
+            File.WriteAllText(broken, "not a pdf");
 
             runSlicer(text);
             runSlicer(Path.Combine(saveDirectory, "missing.pdf"));
+            Assert.Equal("エラー", runSlicerAnswering(DialogResult.OK, broken));
 
             Assert.Empty(Directory.GetFiles(saveDirectory));
         }
