@@ -18,7 +18,9 @@ namespace jp.seldarix.telledex.PDFSlicer
         public int getNumberOfPages(string sourcePdfPath)
         {
             PdfReader reader = new PdfReader(sourcePdfPath);
-            return reader.NumberOfPages;
+            int numberOfPages = reader.NumberOfPages;
+            reader.Close();
+            return numberOfPages;
         }
 
         /// <summary>
@@ -34,6 +36,7 @@ namespace jp.seldarix.telledex.PDFSlicer
             Document sourceDocument = null;
             PdfCopy pdfCopyProvider = null;
             PdfImportedPage importedPage = null;
+            System.IO.FileStream outputStream = null;
 
             try
             {
@@ -42,7 +45,8 @@ namespace jp.seldarix.telledex.PDFSlicer
 
                 // PdfCopy, Document を作成。サイズ決定のため、Documentの初期化時に引数で切り出すページのサイズ情報を指定しています。
                 sourceDocument = new Document(reader.GetPageSizeWithRotation(pageNumber));
-                pdfCopyProvider = new PdfCopy(sourceDocument, new System.IO.FileStream(outputPdfPath, System.IO.FileMode.Create));
+                outputStream = new System.IO.FileStream(outputPdfPath, System.IO.FileMode.Create);
+                pdfCopyProvider = new PdfCopy(sourceDocument, outputStream);
 
                 //ドキュメントを開く
                 sourceDocument.Open();
@@ -58,6 +62,9 @@ namespace jp.seldarix.telledex.PDFSlicer
             }
             catch (Exception e)
             {
+                // 途中で失敗した場合も各ファイルのハンドルを閉じる
+                outputStream?.Close();
+                reader?.Close();
                 throw e;
             }
         }
@@ -75,6 +82,7 @@ namespace jp.seldarix.telledex.PDFSlicer
             Document sourceDocument = null;
             PdfCopy pdfCopyProvider = null;
             PdfImportedPage importedPage = null;
+            System.IO.FileStream outputStream = null;
 
             try
             {
@@ -83,7 +91,8 @@ namespace jp.seldarix.telledex.PDFSlicer
 
                 // PdfCopy, Document を作成。サイズ決定のため、Documentの初期化時に引数で切り出し開始ページのサイズ情報を指定しています。
                 sourceDocument = new Document(reader.GetPageSizeWithRotation(startPage));
-                pdfCopyProvider = new PdfCopy(sourceDocument, new System.IO.FileStream(outputPdfPath, System.IO.FileMode.Create));
+                outputStream = new System.IO.FileStream(outputPdfPath, System.IO.FileMode.Create);
+                pdfCopyProvider = new PdfCopy(sourceDocument, outputStream);
 
                 //ドキュメントを開く
                 sourceDocument.Open();
@@ -102,6 +111,9 @@ namespace jp.seldarix.telledex.PDFSlicer
             }
             catch (Exception e)
             {
+                // 途中で失敗した場合も各ファイルのハンドルを閉じる
+                outputStream?.Close();
+                reader?.Close();
                 throw e;
             }
         }
@@ -118,6 +130,7 @@ namespace jp.seldarix.telledex.PDFSlicer
             Document sourceDocument = null;
             PdfCopy pdfCopyProvider = null;
             PdfImportedPage importedPage = null;
+            System.IO.FileStream outputStream = null;
 
             try
             {
@@ -126,7 +139,8 @@ namespace jp.seldarix.telledex.PDFSlicer
 
                 // PdfCopy, Document を作成。サイズ決定のため、Documentの初期化時に引数でリスト先頭のページのサイズ情報を指定しています。
                 sourceDocument = new Document(reader.GetPageSizeWithRotation(extractThesePages[0]));
-                pdfCopyProvider = new PdfCopy(sourceDocument, new System.IO.FileStream(outputPdfPath, System.IO.FileMode.Create));
+                outputStream = new System.IO.FileStream(outputPdfPath, System.IO.FileMode.Create);
+                pdfCopyProvider = new PdfCopy(sourceDocument, outputStream);
 
                 //ドキュメントを開く
                 sourceDocument.Open();
@@ -145,6 +159,9 @@ namespace jp.seldarix.telledex.PDFSlicer
             }
             catch (Exception e)
             {
+                // 途中で失敗した場合も各ファイルのハンドルを閉じる
+                outputStream?.Close();
+                reader?.Close();
                 throw e;
             }
         }
