@@ -106,10 +106,11 @@ namespace jp.seldarix.telledex.PDFSlicer
                     Settings settings = new Settings();
 
                     //プロパティと保存対象データをリンクさせ、XMLを読み込む
-                    FileStream fs = new FileStream(xmlPath, FileMode.Open);
-                    XmlSerializer serializer = new XmlSerializer(typeof(Settings));
-                    settings = (Settings)serializer.Deserialize(fs);
-                    fs.Close();
+                    using (FileStream fs = new FileStream(xmlPath, FileMode.Open))
+                    {
+                        XmlSerializer serializer = new XmlSerializer(typeof(Settings));
+                        settings = (Settings)serializer.Deserialize(fs);
+                    }
 
                     //各プロパティに値をセットする
                     this.path_saveDirectory = settings.path_saveDirectory;
